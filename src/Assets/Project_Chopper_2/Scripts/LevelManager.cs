@@ -112,7 +112,7 @@ public class LevelManager : MonoBehaviour
     {
         PlayerFlightHandler.transform.position += MovementAmount;
         CameraManager.Instance.SeamlessTeleport(MovementAmount);
-        for (int i = 0; i < LevelData[CurrentLevel].SuspectVehicles.Count; i++)
+        for (int i = 0; CurrentLevel >= 0 && i < LevelData[CurrentLevel].SuspectVehicles.Count; i++)
         {
             LevelData[CurrentLevel].SuspectVehicles[i].SelfTransform.position += MovementAmount;
             MoveParticles(LevelData[CurrentLevel].SuspectVehicles[i].SelfFlightHandler.WingHandler.JetEngineParticlesLeft, MovementAmount);
@@ -531,6 +531,7 @@ public class LevelManager : MonoBehaviour
     public void RestartLevel()
     {
         CleanupLevel(false);
+        SaveDataManager.Instance.PlayerAnalytics.TotalRetries++;
 
         if (SaveDataManager.Instance.PlayerAnalytics.TotalRetries % 3 == 0 && SaveDataManager.Instance.PlayerAnalytics.TotalRetries > 0)
         {

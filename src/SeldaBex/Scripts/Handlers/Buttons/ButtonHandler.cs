@@ -71,7 +71,7 @@ public class ButtonHandler : MonoBehaviour
 	private void OnPress(bool IsDown)
 	{
 		IsPressDown = IsDown;
-		if(ButtonEventType == EventType.OnPress && IsDown)
+		if((ButtonEventType == EventType.OnPress && IsDown) || (ButtonEventType == EventType.OnRelease && !IsDown))
 		{
 			CallEvent();
 		}
