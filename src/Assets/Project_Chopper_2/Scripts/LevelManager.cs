@@ -377,6 +377,7 @@ public class LevelManager : MonoBehaviour
         if (GameManager.Instance.InterstitialWanted)
         {
             AdMob_Manager.Instance.LoadInterstitial(true, false);
+            GameManager.Instance.InterstitialWanted = false;
 
             float TotalWaitTime = 0.0f;
             while (!AdMob_Manager.Instance.IntIsReady && (AdMob_Manager.Instance.IntIsLoading && TotalWaitTime <= GameManager.Instance.MaxInterstitialWaitTime))
