@@ -168,7 +168,7 @@ public static class Scene
         GameObject Car = Make("PlayerCar", World);
         FlightHandler PF = Vehicle(Car);
         PF.WindSource = Add<AudioSource>("WindSource", Car.transform);
-        Car.AddComponent<WaterCollisionHandler>().WaterLevel = -3;
+        Car.AddComponent<WaterCollisionHandler>().WaterLevel = -5;
         LM.PlayerSirenHandler = Car.AddComponent<SirenHandler>();
         LM.PlayerSirenHandler.SirenLights.Add(Make("SirenRed", Car.transform, false, new Vector3(-0.4f, 1.6f, 0)));
         LM.PlayerSirenHandler.SirenLights.Add(Make("SirenBlue", Car.transform, false, new Vector3(0.4f, 1.6f, 0)));
