@@ -592,10 +592,9 @@ public class LevelManager : MonoBehaviour
 
     public void LevelQuit()
     {
-        if (IsLevelInPassOnlyState)
+        if (IsLevelInPassOnlyState && IsInLevel)
         {
             LevelComplete(CompleteReasons.SuspectDestroyed);
-            return;
         }
         CleanupLevel(true);
     }
