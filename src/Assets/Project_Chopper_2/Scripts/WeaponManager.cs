@@ -38,32 +38,26 @@ public class WeaponManager : MonoBehaviour
 
     public void FireMissile()
     {
-        if (MissileCount == 0)
-        {
-            return;
-        }
-
-        if (MissileCount > 0)
-        {
-            MissileCount--;
-        }
+        MissileCount = Fire(MissileCount, MissileDamage, MissileRange);
         UpdateLabels();
-        DamageNearestSuspect(MissileDamage, MissileRange);
     }
 
     public void FireBullet()
     {
-        if (BulletCount == 0)
+        BulletCount = Fire(BulletCount, BulletDamage, BulletRange);
+        UpdateLabels();
+    }
+
+    // Spends one of Count (none left: nothing fires, -1: unlimited) and returns what is left
+    private int Fire(int Count, float Damage, float Range)
+    {
+        if (Count == 0)
         {
-            return;
+            return Count;
         }
 
-        if (BulletCount > 0)
-        {
-            BulletCount--;
-        }
-        UpdateLabels();
-        DamageNearestSuspect(BulletDamage, BulletRange);
+        DamageNearestSuspect(Damage, Range);
+        return (Count > 0) ? Count - 1 : Count;
     }
 
     private void DamageNearestSuspect(float Damage, float Range)
