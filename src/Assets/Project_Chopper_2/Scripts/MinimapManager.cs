@@ -63,7 +63,6 @@ public class MinimapManager : MonoBehaviour
                 Vector3 Offset = CurrentMarker.Location - PlayerTransform.position;
 
                 CurrentMarker.Obj.transform.localPosition = new Vector3(Offset.x, Offset.z, 0) / ZoomLevel * MapScale;
-                CurrentMarker.CachedSprite.spriteName = CurrentMarker.Sprite.ToString();
             }
         }
     }
@@ -100,7 +99,9 @@ public class MinimapManager : MonoBehaviour
 
     public void SetMarkerSprite(MarkerType Type, int ID, MarkerSprites Sprite)
     {
-        Markers[(int)Type].Data[ID].Sprite = Sprite;
+        MarkerData CurrentMarker = Markers[(int)Type].Data[ID];
+        CurrentMarker.Sprite = Sprite;
+        CurrentMarker.CachedSprite.spriteName = Sprite.ToString();
     }
     #endregion
 }
