@@ -239,7 +239,13 @@ public class JobTests : Play
         Assert.Equal(2, Levels.CurrentLevel);
         Assert.True(Saved.LevelInfo[1].IsCompleted);
         Assert.Equal(1, Saved.PlayerAnalytics.TotalSkipped);
-        string Menu = Run("tap PauseGame", "tap GoMainMenu", "show");
+        // The target suspect is captured; Next after the last level goes back to the level select
+        SuspectBarManager.Instance.ActiveVehicles[1].CachedHealth = 0;
+        string Last = Run("wait 0.05", "tap EndMission", "tap NextLevel", "show");
+        Assert.DoesNotContain("Exception", Last);
+        Assert.Contains("screens: LevelSelect\n", Last);
+        Assert.Contains("button LevelComingSoon\n", Last);
+        string Menu = Run("tap GoMainMenu", "show");
         Assert.Contains("screens: Menu\n", Menu);
         Assert.DoesNotContain("\ncar ", Menu);
         Assert.False(Levels.IsInLevel);

@@ -513,6 +513,13 @@ public class LevelManager : MonoBehaviour
 
         int OldLevelID = CurrentLevel;
         CleanupLevel(true);
+
+        if (OldLevelID + 1 >= LevelData.Count)
+        {
+            ScreenManager.Instance.SetScreen(ScreenManager.ScreenType.LevelSelect);
+            return;
+        }
+
         SetupLevel(OldLevelID + 1);
     }
 
