@@ -98,6 +98,10 @@ public class JobTests : Play
         Assert.DoesNotContain("Exception", Flight);
         Run("stick 1 0", "wait 1");
         Assert.True(Car.GetRollDegrees() < -20);
+        // Without full rotations the roll stops at 30 degrees
+        Car.DoFullRotations = false;
+        Run("stick -1 0", "wait 6");
+        Assert.InRange(Car.GetRollDegrees(), 25, 31);
         Run("stick 0 0", "tap FlipVehicle");
         Assert.InRange(Car.GetRollDegrees(), -2, 2);
         Assert.True(Car.SelfRigidbody.velocity.magnitude < 5);

@@ -319,7 +319,7 @@ public class FlightHandler : MonoBehaviour
 			}
 			else
 			{
-				OutputAngularVelocity = IsValidRoll(transform.localRotation.eulerAngles.x, IsRollingRight ? 2 : IsRollingLeft ? 1 : 1) ? OutputAngularVelocity + PlaneRollValue : OutputAngularVelocity;
+				OutputAngularVelocity = IsValidRoll(transform.localRotation.eulerAngles.z, IsRollingRight ? 2 : IsRollingLeft ? 1 : 1) ? OutputAngularVelocity + PlaneRollValue : OutputAngularVelocity;
 			}
 		}
 
