@@ -328,7 +328,7 @@ public class FlightHandler : MonoBehaviour
 	
 	private void UpdateEngineTarget()
 	{
-		float AccelAxis = InputManager.Instance.GetAxis("Acceleration");
+		float AccelAxis = IsAIControlled ? Mathf.Clamp(SelfAIController.WantedThrottle, -1f, 1f) : InputManager.Instance.GetAxis("Acceleration");
 
 		if(Mathf.Approximately(AccelAxis, 0f))
 		{
