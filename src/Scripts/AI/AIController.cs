@@ -421,7 +421,7 @@ public class AIController : MonoBehaviour
                     }
                     else
                     {
-                        WantedThrottle                  = ForwardRay.distance / AvoidForwardDistance;
+                        WantedThrottle                  = HitForward ? ForwardRay.distance / AvoidForwardDistance : 1.0f;
                         if (IsCarOnRoad == false)
                         {
                             if (SelfFlightHandler.PlaneSpeed < 5.0f || TimeAtFlightSpeed < 2.0f)
