@@ -94,6 +94,10 @@ public class RuleTests : Play
         Escape(0);
         Assert.Equal("screens: Ingame", Screens());
         Capture(1);
+        Assert.Equal("screens: Pass", Screens());
+
+        Run("tap RetryMission", "wait 6");
+        Capture(1);
         string Screen = Game.Show();
         Assert.StartsWith("screens: Ingame", Screen);
         Assert.Contains("button EndMission", Screen);

@@ -169,7 +169,7 @@ public class LevelManager : MonoBehaviour
                 }
                 break;
             case LevelTypes.CertainSuspect:
-                if (CurrentTotalSuspectsDestroyed >= LevelData[CurrentLevel].SuspectVehicles.Count)
+                if (CurrentTotalSuspectsDestroyed + CurrentTotalSuspectsEscaped >= LevelData[CurrentLevel].SuspectVehicles.Count)
                 {
                     LevelComplete(CompleteReasons.SuspectDestroyed);
                 }
