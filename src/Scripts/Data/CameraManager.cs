@@ -78,6 +78,7 @@ public class CameraManager : MonoBehaviour
         MainCamera.nearClipPlane = 0.1f;
         UpdateFOV(false);
         SetCameraFOV(60);
+        SetUnderwaterEffects(false);
 
         switch (RequestedMode)
         {
