@@ -312,7 +312,7 @@ public class LevelManager : MonoBehaviour
                     SuspectDataStorage CurrentSuspect = LevelData.SuspectVehicles[i];
                     Transform SpawnTransform = CurrentSuspect.CarPositionTemplate;
 
-                    GameObject SpawnedCar = (GameObject)Instantiate(AICarTemplate[CurrentSuspect.VehicleID], SpawnTransform.position, SpawnTransform.rotation, LevelData.Container.transform);
+                    GameObject SpawnedCar = Instantiate(AICarTemplate[CurrentSuspect.VehicleID], SpawnTransform.position, SpawnTransform.rotation, LevelData.Container.transform);
                     CurrentSuspect.AddVehicle(SpawnedCar);
 
                     CurrentSuspect.SelfAIController.LinkedGPSHandler = (i == 0) ? Suspect1GPSHandler : Suspect2GPSHandler;

@@ -69,7 +69,7 @@ public class MinimapManager : MonoBehaviour
 
     public int CreateMarker(MarkerType Type, Vector3 Location, float Rotation, Vector3 Scale, Color MarkerColor, bool AlwaysVisible, bool RotateAway, bool RotateAwayOffScreen, MarkerStates State, MarkerSprites Sprite, MarkerSprites OffScreenSprite)
     {
-        GameObject NewMarker = (GameObject)Instantiate(MarkerTemplate, MarkerContainer.position, MarkerContainer.rotation, MarkerContainer);
+        GameObject NewMarker = Instantiate(MarkerTemplate, MarkerContainer.position, MarkerContainer.rotation, MarkerContainer);
         NewMarker.SetActive(true);
 
         UISprite MarkerSprite = NewMarker.GetComponent<UISprite>();
