@@ -34,7 +34,7 @@ public class MarkerData
         Obj = InObj;
         Location = InLocation;
         Rotation = InRotation;
-        CustomRotation = (InRotation != 0) ? true : false;
+        CustomRotation = InRotation != 0;
         Scale = InScale;
         Color = InColor;
 

@@ -253,7 +253,7 @@ public class FlightHandler : MonoBehaviour
 		bool IsPitchingUp = PlayerInput.y > 0.05f;
 		bool IsPitchingDown = PlayerInput.y < -0.05f;
 
-		float RollPercent = GetRollPercent(SelfRigidbody.transform.localRotation.eulerAngles.z, IsRollingRight ? 2 : IsRollingLeft ? 1 : 1);
+		float RollPercent = GetRollPercent(SelfRigidbody.transform.localRotation.eulerAngles.z, IsRollingRight ? 2 : 1);
 		if(IsRollingLeft || IsRollingRight)
 		{
 			RollTarget = (Quaternion.identity * SelfRigidbody.transform.forward) * ((IsRollingLeft && !DoFullRotations) ? RollMaxAngle : -RollMaxAngle) * RolldMaxDegrees;
@@ -285,7 +285,7 @@ public class FlightHandler : MonoBehaviour
 			}
 		}
 
-		bool IsPerformingDumbMove = ((IsInverted ? (PitchDegrees >= 0f && IsPitchingDown ? true : (PitchDegrees < 0f && IsPitchingDown ? true : false)) : (PitchDegrees >= 0f && IsPitchingUp ? true : (PitchDegrees < 0f && IsPitchingUp ? true : false))));
+		bool IsPerformingDumbMove = IsInverted ? (PitchDegrees >= 0f && IsPitchingDown) || (PitchDegrees < 0f && IsPitchingDown) : (PitchDegrees >= 0f && IsPitchingUp) || (PitchDegrees < 0f && IsPitchingUp);
 
 		PitchAdjustment = Quaternion.identity * SelfRigidbody.transform.right * PitchMaxDegrees * PlayerInput.y;
 		PitchAdjustment *= IsPerformingDumbMove ? 1.2f : 1f;
@@ -319,7 +319,7 @@ public class FlightHandler : MonoBehaviour
 			}
 			else
 			{
-				OutputAngularVelocity = IsValidRoll(transform.localRotation.eulerAngles.z, IsRollingRight ? 2 : IsRollingLeft ? 1 : 1) ? OutputAngularVelocity + PlaneRollValue : OutputAngularVelocity;
+				OutputAngularVelocity = IsValidRoll(transform.localRotation.eulerAngles.z, IsRollingRight ? 2 : 1) ? OutputAngularVelocity + PlaneRollValue : OutputAngularVelocity;
 			}
 		}
 
