@@ -204,7 +204,7 @@ public class FlightHandler : MonoBehaviour
 
 		float PlayerAdjustment = Mathf.Clamp(Mathf.Pow(EnginePercent, 4f), 0.2f, 0.45f) * (Time.deltaTime / 0.033f);
 
-		float YawDegrees, RolldMaxDegrees, PitchMaxDegrees;
+		float YawDegrees, RollMaxDegrees, PitchMaxDegrees;
 		Vector3 RollTarget = Vector3.zero;
 
 		if(IsAIControlled)
@@ -212,7 +212,7 @@ public class FlightHandler : MonoBehaviour
 			PlayerInput.x = Mathf.Clamp(SelfAIController.WantedHorizontal, -1f, 1f);
 			PlayerInput.y = Mathf.Clamp(SelfAIController.WantedVertical, -1f * Mathf.Clamp(EnginePercent, 0.25f, 1f), 1f);
 			YawDegrees = DoFullRotations ? 10f * PlayerAdjustment : 7f * PlayerAdjustment;
-			RolldMaxDegrees = DoFullRotations ? 0.02f * PlayerAdjustment : 0.1f * PlayerAdjustment;
+			RollMaxDegrees = DoFullRotations ? 0.02f * PlayerAdjustment : 0.1f * PlayerAdjustment;
 			PitchMaxDegrees = 7f * PlayerAdjustment;
 		}
 		else
@@ -224,14 +224,14 @@ public class FlightHandler : MonoBehaviour
 					PlayerInput.x = Mathf.Clamp(InputManager.Instance.GetAxis("Horizontal"), -1f, 1f);
 					PlayerInput.y = Mathf.Clamp(InputManager.Instance.GetAxis("Vertical"), -1f, 1f);
 					YawDegrees = DoFullRotations ? 3f * PlayerAdjustment : 0.5f * PlayerAdjustment;
-					RolldMaxDegrees = DoFullRotations ? 0.02f * PlayerAdjustment : 0.1f * PlayerAdjustment;
+					RollMaxDegrees = DoFullRotations ? 0.02f * PlayerAdjustment : 0.1f * PlayerAdjustment;
 					PitchMaxDegrees = 7f * PlayerAdjustment;
 					break;
 				case GameManager.ControlMethods.Tilt :
 					PlayerInput.x = Mathf.Clamp(InputManager.Instance.GetAxis("Horizontal") * 2f, -1f, 1f);
 					PlayerInput.y = Mathf.Clamp(InputManager.Instance.GetAxis("Vertical") * 4f, -1f, 1f);
 					YawDegrees = DoFullRotations ? 3f * PlayerAdjustment : 0.5f * PlayerAdjustment;
-					RolldMaxDegrees = DoFullRotations ? 0.02f * PlayerAdjustment : 0.01f * PlayerAdjustment;
+					RollMaxDegrees = DoFullRotations ? 0.02f * PlayerAdjustment : 0.01f * PlayerAdjustment;
 					PitchMaxDegrees = 7f * PlayerAdjustment;
 					break;
 			}
@@ -256,7 +256,7 @@ public class FlightHandler : MonoBehaviour
 		float RollPercent = GetRollPercent(SelfRigidbody.transform.localRotation.eulerAngles.z, IsRollingRight ? 2 : 1);
 		if(IsRollingLeft || IsRollingRight)
 		{
-			RollTarget = (Quaternion.identity * SelfRigidbody.transform.forward) * ((IsRollingLeft && !DoFullRotations) ? RollMaxAngle : -RollMaxAngle) * RolldMaxDegrees;
+			RollTarget = (Quaternion.identity * SelfRigidbody.transform.forward) * ((IsRollingLeft && !DoFullRotations) ? RollMaxAngle : -RollMaxAngle) * RollMaxDegrees;
 			if(DoFullRotations)
 			{
 				RollTarget *= PlayerInput.x;
