@@ -396,7 +396,7 @@ public class FlightHandler : MonoBehaviour
 	private void CalculateSpeed()
 	{
 		Vector3 relVel = SelfRigidbody.transform.InverseTransformDirection(SelfRigidbody.velocity);
-		PlaneSpeed = Mathf.Clamp(relVel.z, float.MinValue, float.MaxValue);
+		PlaneSpeed = relVel.z;
 	}
 
 	private void CalculateAltitude()
