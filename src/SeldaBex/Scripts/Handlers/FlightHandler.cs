@@ -436,8 +436,14 @@ public class FlightHandler : MonoBehaviour
 	
 	public float GetFixedDegrees(float Angle)
 	{
-		for(; Angle < 0f; Angle += 360f);
-		for(; Angle > 360f; Angle -= 360f);
+		while(Angle < 0f)
+		{
+			Angle += 360f;
+		}
+		while(Angle > 360f)
+		{
+			Angle -= 360f;
+		}
 		if(Angle > 180f)
 		{
 			Angle -= 360f;
