@@ -2,7 +2,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// One test per job of the plan (section 6), each played through the example's scene as the player would.
+// One test per job, each played through the example's scene as the player would.
 public class JobTests : Play
 {
     static GameManager Manager => GameManager.Instance;
