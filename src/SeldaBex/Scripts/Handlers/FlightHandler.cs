@@ -256,7 +256,7 @@ public class FlightHandler : MonoBehaviour
 		float RollPercent = GetRollPercent(SelfRigidbody.transform.localRotation.eulerAngles.z, IsRollingRight ? 2 : 1);
 		if(IsRollingLeft || IsRollingRight)
 		{
-			RollTarget = (Quaternion.identity * SelfRigidbody.transform.forward) * ((IsRollingLeft && !DoFullRotations) ? RollMaxAngle : -RollMaxAngle) * RollMaxDegrees;
+			RollTarget = SelfRigidbody.transform.forward * ((IsRollingLeft && !DoFullRotations) ? RollMaxAngle : -RollMaxAngle) * RollMaxDegrees;
 			if(DoFullRotations)
 			{
 				RollTarget *= PlayerInput.x;
@@ -287,7 +287,7 @@ public class FlightHandler : MonoBehaviour
 
 		bool IsPerformingDumbMove = IsInverted ? (PitchDegrees >= 0f && IsPitchingDown) || (PitchDegrees < 0f && IsPitchingDown) : (PitchDegrees >= 0f && IsPitchingUp) || (PitchDegrees < 0f && IsPitchingUp);
 
-		PitchAdjustment = Quaternion.identity * SelfRigidbody.transform.right * PitchMaxDegrees * PlayerInput.y;
+		PitchAdjustment = SelfRigidbody.transform.right * PitchMaxDegrees * PlayerInput.y;
 		PitchAdjustment *= IsPerformingDumbMove ? 1.2f : 1f;
 
 		if(!IsAIControlled)
@@ -308,7 +308,7 @@ public class FlightHandler : MonoBehaviour
 
 		if(CurrentVehicleController.groundedWheels <= 0)
 		{
-			OutputAngularVelocity += (Quaternion.identity * (Vector3.up * YawDegrees * -(RollDegrees / RollMaxAngle)));
+			OutputAngularVelocity += Vector3.up * YawDegrees * -(RollDegrees / RollMaxAngle);
 		}
 
 		if(CurrentVehicleController.groundedWheels <= 0)
